@@ -1,0 +1,27 @@
+using System;
+using System.Windows.Forms;
+
+[assembly: BrateNixUpdateable("Example 1.2", 42, true)]
+[assembly: ZalrozoDTUpdateable("updates", 15, false)]
+
+// The library's example: reads back its two assembly attributes, then reports an exception that it catches.
+static class Program
+{
+	[STAThread]
+	static void Main()
+	{
+		BrateNixUpdateable product = (BrateNixUpdateable)Attribute.GetCustomAttribute(typeof(Program).Assembly, typeof(BrateNixUpdateable));
+		ZalrozoDTUpdateable update = (ZalrozoDTUpdateable)Attribute.GetCustomAttribute(typeof(Program).Assembly, typeof(ZalrozoDTUpdateable));
+		Console.WriteLine("BrateNixUpdateable: Label={0}, Priority={1}, IsEnabled={2}", product.Label, product.Priority, product.IsEnabled);
+		Console.WriteLine("ZalrozoDTUpdateable: SavePath={0}, UpdateInterval={1}, IsUpdate={2}", update.SavePath, update.UpdateInterval, update.IsUpdate);
+
+		try
+		{
+			throw new InvalidOperationException("The example failed on purpose.");
+		}
+		catch(Exception e)
+		{
+			Application.Run(new ErrorReportForm(product.Label, e, "example custom data"));
+		}
+	}
+}
