@@ -25,6 +25,8 @@ class NativeMethods
   public static extern bool BitBlt(IntPtr hdcDest, int xDest, int yDest, int wDest, int hDest, IntPtr hdcSource, int xSrc, int ySrc, int RasterOp);
   [DllImport("gdi32.dll")]
   public static extern IntPtr DeleteDC(IntPtr hdc);
+  [DllImport("gdi32.dll")]
+  public static extern bool DeleteObject(IntPtr hObject);
 
 }
 public class ScreenCapture {
@@ -55,9 +57,12 @@ public class ScreenCapture {
       NativeMethods.ReleaseDC(NativeMethods.GetDesktopWindow(), hdcSrc);
       Bitmap image;
       image = Bitmap.FromHbitmap(bitmapHandle);
+      NativeMethods.DeleteObject(bitmapHandle);
                     _ScreenShot = image;
       return image;
     }
+    NativeMethods.DeleteDC(hdcDest);
+    NativeMethods.ReleaseDC(NativeMethods.GetDesktopWindow(), hdcSrc);
     return null;
   }
 }

@@ -373,8 +373,8 @@ public class ErrorReportForm : System.Windows.Forms.Form
 
 	void OnPreview(object sender, LinkLabelLinkClickedEventArgs e)
 	{
-		ScreenshotViewer preview = new ScreenshotViewer(m_screenshot.GetScreenshot());
-		preview.ShowDialog();
+		using(ScreenshotViewer preview = new ScreenshotViewer(m_screenshot.GetScreenshot()))
+			preview.ShowDialog();
 	}
 }
 

@@ -13,6 +13,7 @@ typedef struct { int x, y, width, height; } Rect;
 int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, void *scan0, void **bitmap);
 int GdipBitmapLockBits(void *bitmap, const Rect *rect, unsigned int flags, int format, BitmapData *data);
 int GdipBitmapUnlockBits(void *bitmap, BitmapData *data);
+int GdipDisposeImage(void *image);
 
 #define PixelFormat32bppRGB 0x00022009
 #define ImageLockModeWrite 2
@@ -83,6 +84,11 @@ void *CreateCompatibleBitmap(DC *dc, int width, int height)
 	void *bitmap = NULL;
 	GdipCreateBitmapFromScan0(width, height, 0, PixelFormat32bppRGB, NULL, &bitmap);
 	return bitmap;
+}
+
+int DeleteObject(void *bitmap)
+{
+	return GdipDisposeImage(bitmap) == 0;
 }
 
 void *SelectObject(DC *dc, void *bitmap)
