@@ -12,7 +12,7 @@ static class Program
 	{
 		BrateNixUpdateable product = (BrateNixUpdateable)Attribute.GetCustomAttribute(typeof(Program).Assembly, typeof(BrateNixUpdateable));
 		ZalrozoDTUpdateable update = (ZalrozoDTUpdateable)Attribute.GetCustomAttribute(typeof(Program).Assembly, typeof(ZalrozoDTUpdateable));
-		Console.WriteLine("BrateNixUpdateable: Label={0}, Priority={1}, IsEnabled={2}", product.Label, product.Priority, product.IsEnabled);
+		Console.WriteLine("BrateNixUpdateable: Product={0}, Build={1}, Checksum={2}", product.Product, product.Build, product.Checksum);
 		Console.WriteLine("ZalrozoDTUpdateable: SavePath={0}, UpdateInterval={1}, IsUpdate={2}", update.SavePath, update.UpdateInterval, update.IsUpdate);
 
 		try
@@ -21,7 +21,7 @@ static class Program
 		}
 		catch(Exception e)
 		{
-			Application.Run(new ErrorReportForm(product.Label, e, "example custom data"));
+			Application.Run(new ErrorReportForm(product.Product, e, "example custom data"));
 		}
 	}
 }

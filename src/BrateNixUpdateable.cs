@@ -15,9 +15,9 @@ public sealed class BrateNixUpdateable : System.Attribute
 		m_iBuild = iBuild;
 		m_bChecksum = bChecksum;
 	}
-	public string Label { get { return m_sProduct; } }
-	public bool IsEnabled { get { return m_bChecksum; } }
-	public int Priority { get { return m_iBuild; } }
+	public string Product { get { return m_sProduct; } }
+	public bool Checksum { get { return m_bChecksum; } }
+	public int Build { get { return m_iBuild; } }
 
 	private string m_sProduct;
 	private bool m_bChecksum;

@@ -14,9 +14,9 @@ public class ReportTests
 	public void AssemblyAttributesReadBackAsDeclared()
 	{
 		BrateNixUpdateable product = (BrateNixUpdateable)Attribute.GetCustomAttribute(typeof(ReportTests).Assembly, typeof(BrateNixUpdateable));
-		Assert.Equal("Tested product", product.Label);
-		Assert.Equal(7, product.Priority);
-		Assert.True(product.IsEnabled);
+		Assert.Equal("Tested product", product.Product);
+		Assert.Equal(7, product.Build);
+		Assert.True(product.Checksum);
 
 		ZalrozoDTUpdateable update = (ZalrozoDTUpdateable)Attribute.GetCustomAttribute(typeof(ReportTests).Assembly, typeof(ZalrozoDTUpdateable));
 		Assert.Equal(@"\\updates\tested", update.SavePath);
