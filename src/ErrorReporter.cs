@@ -16,17 +16,17 @@ static class ErrorReporter
 	{
 		ProgressForm loading = new ProgressForm(); loading.Show(); loading.SetStatus(Localizator.SG.Get(1000,Module.Transform("",19)));
 
-		ReportWorker variables = new ReportWorker();
-		variables.exception = exception;
-		variables.applicationName = custom;
-		variables.applicationVersion = sProduct;
-		variables.contactEmail = sUserName;
-		variables.description = sSummary;
-		variables.reproSteps = sDescription;
-		variables.screenshot = screenshot;
+		ReportWorker worker = new ReportWorker();
+		worker.exception = exception;
+		worker.custom = custom;
+		worker.product = sProduct;
+		worker.userName = sUserName;
+		worker.summary = sSummary;
+		worker.description = sDescription;
+		worker.screenshot = screenshot;
 
-		variables.succeeded = false;
-		Thread thread = new Thread(variables.Run); thread.IsBackground = true; thread.Start();
+		worker.succeeded = false;
+		Thread thread = new Thread(worker.Run); thread.IsBackground = true; thread.Start();
 		while(thread.IsAlive)
 		{
 			if(!loading.Visible)
@@ -36,22 +36,22 @@ static class ErrorReporter
 		}
 		if(loading.Visible)
 			loading.Close();
-		return variables.succeeded;
+		return worker.succeeded;
 	}
 
 	private sealed class ReportWorker
 	{
 		public bool succeeded;
 		public Exception exception;
-		public string applicationName;
-		public string applicationVersion;
-		public string contactEmail;
+		public string custom;
+		public string product;
+		public string userName;
+		public string summary;
 		public string description;
-		public string reproSteps;
 		public Image screenshot;
 		public void Run()
 		{
-			succeeded = Send(exception, applicationName, applicationVersion, contactEmail, description, reproSteps, screenshot);
+			succeeded = Send(exception, custom, product, userName, summary, description, screenshot);
 		}
 	}
 
@@ -78,8 +78,7 @@ static class ErrorReporter
 				{
 					MemoryStream ms = new MemoryStream();
 					screenshot.Save(ms, ImageFormat.Jpeg);
-					byte[] data = ms.ToArray();
-					w.WriteElementString(Module.Transform("",17), Convert.ToBase64String(data));
+					w.WriteElementString(Module.Transform("",17), Convert.ToBase64String(ms.ToArray()));
 				}
 
 				w.WriteEndElement();
@@ -98,22 +97,22 @@ static class ErrorReporter
 
 	static void Send(string data)
 	{
-		WebRequest wr = null;
-		WebResponse webrequest_response = null;
+		WebRequest request = null;
+		WebResponse response = null;
 		try
 		{
-			wr = WebRequest.Create(Module.Transform("",2));
-			wr.Method = Module.Transform("",2);
-			wr.ContentType = Module.Transform("",2);
-			StreamWriter writer = new StreamWriter(wr.GetRequestStream());
+			request = WebRequest.Create(Module.Transform("",2));
+			request.Method = Module.Transform("",2);
+			request.ContentType = Module.Transform("",2);
+			StreamWriter writer = new StreamWriter(request.GetRequestStream());
 			writer.WriteLine(data);
 			writer.Close();    
-			webrequest_response = wr.GetResponse();
+			response = request.GetResponse();
 
 		} finally
 		{
-			if (webrequest_response != null)
-				webrequest_response.GetResponseStream().Close();
+			if (response != null)
+				response.GetResponseStream().Close();
 		}
 	}
 };
