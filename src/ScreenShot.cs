@@ -7,13 +7,13 @@ using System.ComponentModel;
 class NativeMethods
 {
   [DllImport("user32.dll")]
-  public static extern IntPtr GetDC(IntPtr ptr);
+  public static extern IntPtr GetDC(IntPtr hWnd);
   [DllImport("user32.dll")]
   public static extern IntPtr GetDesktopWindow();
   [DllImport("user32.dll")]
-  public static extern IntPtr ReleaseDC(IntPtr ptr, IntPtr ptr2);
+  public static extern IntPtr ReleaseDC(IntPtr hWnd, IntPtr hdc);
   [DllImport("user32.dll")]
-  public static extern int GetSystemMetrics(int abc);
+  public static extern int GetSystemMetrics(int nIndex);
 
   [DllImport("gdi32.dll")]
   public static extern IntPtr CreateCompatibleDC(IntPtr hdc);
@@ -55,10 +55,9 @@ public class ScreenCapture {
       NativeMethods.SelectObject(hdcDest, hOld);
       NativeMethods.DeleteDC(hdcDest);
       NativeMethods.ReleaseDC(NativeMethods.GetDesktopWindow(), hdcSrc);
-      Bitmap image;
-      image = Bitmap.FromHbitmap(bitmapHandle);
+      Bitmap image = Bitmap.FromHbitmap(bitmapHandle);
       NativeMethods.DeleteObject(bitmapHandle);
-                    _ScreenShot = image;
+      _ScreenShot = image;
       return image;
     }
     NativeMethods.DeleteDC(hdcDest);
